@@ -1,5 +1,4 @@
 using System;
-using TimeAndAttendance.Exceptions;
 using TimeAndAttendance.Server;
 using TimeAndAttendance.Views;
 using TimeManagerWebClient.Exceptions;
@@ -232,11 +231,11 @@ namespace TimeAndAttendance.ViewModels
             // response first.
             switch (this.LogOnResponse.JobSelectMethod)
             {
-                case TimeManagerWebClient.Enums.JobSelectMethodEnum.DropDown:
-                case TimeManagerWebClient.Enums.JobSelectMethodEnum.ComboBox:
+                case TimeManagerWebClient.Enums.JobSelectMethodEnum.SelectJobOnly:
+                case TimeManagerWebClient.Enums.JobSelectMethodEnum.SelectJobAndCostCode:
                     await this.PushPageAsync<SelectJobsView>(new SelectJobsViewModel.InitData(this.Employee, this.LogOnResponse.JobSelectMethod, this.LogOnResponse.EnableMultiJob));
                     break;
-                case TimeManagerWebClient.Enums.JobSelectMethodEnum.CaldevanJob:
+                case TimeManagerWebClient.Enums.JobSelectMethodEnum.CaldevanMode:
                     await this.PushPageAsync<SelectJobsCaldevanJobTypeView>(new SelectJobsCaldevanJobTypeViewModel.InitData(this.Employee, this.LogOnResponse));
                     break;
             }

@@ -19,17 +19,17 @@ namespace TimeAndAttendance.ViewModels
             // A null location sends null coordinates and the action still goes ahead.
             Location locGpsLoc = await this.GetGpsCoords();
             TimeManagerWebClient.Enums.StartShiftResultEnum sterResult = await ServerInterface.Api.ActionStartShiftAsync(AppSettings.DeviceName, ssrRequest.Employee.ID, ssrRequest.Department?.ID, locGpsLoc?.Latitude, locGpsLoc?.Longitude);
-            // Success returns to the log-on page. MultipleDepartments pushes a picker that gets
+            // Success returns to the log-on page. NeedDepartment pushes a picker that gets
             // the same request back, presumably so it can be sent again with a department.
             switch (sterResult)
             {
                 case TimeManagerWebClient.Enums.StartShiftResultEnum.Success:
                     this.AsRoot<LogonView>(new LogonViewModel.Status("Start shift successful."));
                     break;
-                case TimeManagerWebClient.Enums.StartShiftResultEnum.TooSoonAfterEndingShift:
+                case TimeManagerWebClient.Enums.StartShiftResultEnum.ShiftTooSoon:
                     await this.DisplayAlertAsync("Error", "You cannot start a new shift so soon after completing a previous shift.", "OK");
                     break;
-                case TimeManagerWebClient.Enums.StartShiftResultEnum.MultipleDepartments:
+                case TimeManagerWebClient.Enums.StartShiftResultEnum.NeedDepartment:
                     // The loading state is still set when this page is pushed, and the caller
                     // clears it afterwards.
                     await this.PushPageAsync<SelectDepartmentView>(new SelectDepartmentViewModel.InitData(ssrRequest));
@@ -52,9 +52,9 @@ namespace TimeAndAttendance.ViewModels
                 case TimeManagerWebClient.Enums.EndShiftResultEnum.Success:
                     this.AsRoot<LogonView>(new LogonViewModel.Status("End shift successful."));
                     break;
-                // MoreInfo asks for an absent type and passes the request on so the end-shift can
+                // NeedAbsentType asks for an absent type and passes the request on so the end-shift can
                 // be repeated with it.
-                case TimeManagerWebClient.Enums.EndShiftResultEnum.MoreInfo:
+                case TimeManagerWebClient.Enums.EndShiftResultEnum.NeedAbsentType:
                     await this.PushPageAsync<SelectAbsentTypeView>(new SelectAbsentTypeViewModel.InitData(esrRequest));
                     break;
                 default:
@@ -91,13 +91,13 @@ namespace TimeAndAttendance.ViewModels
                 case TimeManagerWebClient.Enums.SelectJobsResultEnum.Success:
                     this.AsRoot<LogonView>(new LogonViewModel.Status("Job started successfully."));
                     break;
-                case TimeManagerWebClient.Enums.SelectJobsResultEnum.TooSoonAfterEndingShift:
+                case TimeManagerWebClient.Enums.SelectJobsResultEnum.ShiftTooSoon:
                     await this.DisplayAlertAsync("Error", "You cannot start a new shift so soon after completing a previous shift.", "OK");
                     break;
-                case TimeManagerWebClient.Enums.SelectJobsResultEnum.MultipleDepartments:
+                case TimeManagerWebClient.Enums.SelectJobsResultEnum.NeedDepartment:
                     await this.PushPageAsync<SelectDepartmentView>(new SelectDepartmentViewModel.InitData(sjrRequest));
                     break;
-                case TimeManagerWebClient.Enums.SelectJobsResultEnum.MoreInfo:
+                case TimeManagerWebClient.Enums.SelectJobsResultEnum.NeedAddOrReplace:
                     await this.PushPageAsync<QueryAddOrReplaceView>(new QueryAddOrReplaceViewModel.InitData(sjrRequest));
                     break;
                 default:

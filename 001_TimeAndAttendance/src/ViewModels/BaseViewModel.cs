@@ -160,7 +160,7 @@ namespace TimeAndAttendance.ViewModels
 		#region Navigation
 
 		// stores the new value and notifies about the change if the value differs
-		protected bool SetValue<T>(ref T tStore, T tNewVal, string strProperty)
+		protected bool SetValue<T>(ref T tStore, T tNewVal, [CallerMemberName] string strProperty = "")
 		{
 			// object.Equals treats two nulls as equal. The return value tells the caller whether
 			// the store changed and listeners were notified.

@@ -3,8 +3,6 @@ using System.IO;
 using TimeAndAttendance.Extensions;
 using TimeAndAttendance.Helpers;
 using TimeAndAttendance.Models;
-using TimeAndAttendance.ViewModels.Interfaces;
-using TimeAndAttendance.Views.Interfaces;
 using TimeManagerWebClient.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -59,9 +57,9 @@ namespace TimeAndAttendance.ViewModels
                         arrPhoto = msStream.ToArray();
                     }
 
-                    // This one is tagged as an attachment, unlike the file picker path, which uses
-                    // the two-argument constructor.
-                    await this.PopPageAsync(new ResponseData(new LeaveDocument(frPhoto.FileName, DocumentTypeEnum.Attachment, arrPhoto)));
+                    // This one is tagged as an image, unlike the file picker path, which uses the
+                    // two-argument constructor.
+                    await this.PopPageAsync(new ResponseData(new LeaveDocument(frPhoto.FileName, DocumentTypeEnum.Image, arrPhoto)));
                 }
             }
             catch (FeatureNotSupportedException ex)
@@ -108,7 +106,7 @@ namespace TimeAndAttendance.ViewModels
                         arrPhoto = msStream.ToArray();
                     }
 
-                    await this.PopPageAsync(new ResponseData(new LeaveDocument(frPhoto.FileName, DocumentTypeEnum.Attachment, arrPhoto)));
+                    await this.PopPageAsync(new ResponseData(new LeaveDocument(frPhoto.FileName, DocumentTypeEnum.Image, arrPhoto)));
                 }
             }
             catch (FeatureNotSupportedException ex)

@@ -6,8 +6,6 @@ using TimeAndAttendance.Extensions;
 using TimeAndAttendance.Helpers;
 using TimeAndAttendance.Models;
 using TimeAndAttendance.Server;
-using TimeAndAttendance.ViewModels.Interfaces;
-using TimeAndAttendance.Views.Interfaces;
 using TimeManagerWebClient.Models;
 using Xamarin.Forms;
 

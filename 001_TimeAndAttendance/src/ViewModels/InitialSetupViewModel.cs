@@ -110,8 +110,8 @@ namespace TimeAndAttendance.ViewModels
     {
       await this.PushPageAsync<BarcodeScannerView>(
         new BarcodeScannerViewModel.BarcodeSettings(
-          strDescription: "Scan your setup QR code now.",
-          strDefaultValue: string.Empty
+          strTopText: string.Empty,
+          strBottomText: "Scan your setup QR code now."
         )
       );
     }

@@ -148,7 +148,7 @@ namespace TimeAndAttendance.ViewModels
         /// </summary>
         private async void MaybePopulateEmployees()
         {
-            if (EmployeeSelectMethod == EmployeeSelectMethodEnum.StaffList)
+            if (EmployeeSelectMethod == EmployeeSelectMethodEnum.EmployeeList)
             {
                 try
                 {
@@ -351,7 +351,7 @@ namespace TimeAndAttendance.ViewModels
                 case AppBrandingEnum.Cyrofen:
                     abytImage = ReadResource("TimeAndAttendance.CompanyLogos.CyrofenMobile.png");
                     break;
-                case AppBrandingEnum.GartatiaUK:
+                case AppBrandingEnum.NorriVel:
                     abytImage = ReadResource("TimeAndAttendance.CompanyLogos.GartatiaWindowsMobile.png");
                     break;
             }

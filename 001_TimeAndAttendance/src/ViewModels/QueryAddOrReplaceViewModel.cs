@@ -34,6 +34,7 @@ namespace TimeAndAttendance.ViewModels
 
         public Command ReplaceExistingCommand { get; }
         public Command AddToExistingCommand { get; }
+        public Command CancelCommand { get; }
 
         private SelectJobsRequest m_sjrSelectJobsRequest;
 
@@ -41,6 +42,7 @@ namespace TimeAndAttendance.ViewModels
         {
             ReplaceExistingCommand = new Command(DoReplaceExisting);
             AddToExistingCommand = new Command(DoAddToExisting);
+            CancelCommand = new Command(DoCancel);
         }
 
         protected override void OnScreenTimeout()
@@ -96,6 +98,11 @@ namespace TimeAndAttendance.ViewModels
             {
                 SetLoadingComplete();
             }
+        }
+
+        private async void DoCancel()
+        {
+            await PopPageAsync();
         }
     }
 }

@@ -99,7 +99,12 @@ namespace TimeAndAttendance.ViewModels
                 m_lstOrigAnnouncementsList = id.Announcements;
                 Announcements = new ObservableCollection<ApiAnnouncement>(m_lstOrigAnnouncementsList);
             }
-            else if (initData is DeleteAnnouncementData da)
+        }
+
+        // the message page asks for its announcement to be deleted as it pops back here
+        protected override void ReverseInit(object returnedData)
+        {
+            if (returnedData is DeleteAnnouncementData da)
             {
                 DoDeleteAnnouncement(da.Announcement);
             }

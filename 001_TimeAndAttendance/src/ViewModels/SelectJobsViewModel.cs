@@ -57,10 +57,10 @@ namespace TimeAndAttendance.ViewModels
         // Any other select method leaves NextText empty, and DoNext then does nothing.
         switch(idData.JobSelectMethod)
         {
-          case JobSelectMethodEnum.Job:
+          case JobSelectMethodEnum.SelectJobOnly:
             NextText = "Select";
             break;
-          case JobSelectMethodEnum.JobAndCostCode:
+          case JobSelectMethodEnum.SelectJobAndCostCode:
             NextText = "Next";
             break;
         }
@@ -178,10 +178,10 @@ namespace TimeAndAttendance.ViewModels
         // state.
         switch(m_jsmeJobSelectMethod)
         {
-          case JobSelectMethodEnum.Job:
+          case JobSelectMethodEnum.SelectJobOnly:
             await PerformSelectJobs(new SelectJobsRequest(Employee,lstadJobDetailsList));
             break;
-          case JobSelectMethodEnum.JobAndCostCode:
+          case JobSelectMethodEnum.SelectJobAndCostCode:
             await PushPageAsync<SelectCostCodeView>(new SelectCostCodeViewModel.InitData(new SelectJobsRequest(Employee,lstadJobDetailsList)));
             break;
         }
@@ -216,10 +216,10 @@ namespace TimeAndAttendance.ViewModels
           lstadSelected.Add(jrbrResponse.JobDetails);
           switch(m_jsmeJobSelectMethod)
           {
-            case JobSelectMethodEnum.Job:
+            case JobSelectMethodEnum.SelectJobOnly:
               await PerformSelectJobs(new SelectJobsRequest(Employee,lstadSelected));
               break;
-            case JobSelectMethodEnum.JobAndCostCode:
+            case JobSelectMethodEnum.SelectJobAndCostCode:
               await PushPageAsync<SelectCostCodeView>(new SelectCostCodeViewModel.InitData(new SelectJobsRequest(Employee,lstadSelected)));
               break;
           }

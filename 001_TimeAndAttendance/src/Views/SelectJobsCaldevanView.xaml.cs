@@ -4,8 +4,6 @@ using TimeAndAttendance.ViewModels;
 
 using TimeAndAttendance.Models;
 
-using TimeAndAttendance.Services;
-
 namespace TimeAndAttendance.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

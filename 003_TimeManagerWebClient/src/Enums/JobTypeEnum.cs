@@ -7,6 +7,7 @@ namespace TimeManagerWebClient.Enums
     {
         Workshop = 1,
         Travel = 2,
-        Site = 3
+        Site = 3,
+        Job = 4
     }
 }
