@@ -26,8 +26,7 @@ namespace TimeAndAttendance.ViewModels
                 NotifyPropertyChanged("CanDoOther");
                 NotifyPropertyChanged("CanViewAllOnSite");
                 NotifyPropertyChanged("CanEvacuate");
-                // Book Leave and Cancel are not refreshed here; Cancel has no condition, and Book
-                // Leave keeps whatever state it first reported.
+                // Cancel is not refreshed here, as it has no condition.
                 this.ViewNotificationsCommand.ChangeCanExecute();
                 this.SelectActionStartShiftCommand.ChangeCanExecute();
                 this.SelectActionEndShiftCommand.ChangeCanExecute();
@@ -35,6 +34,7 @@ namespace TimeAndAttendance.ViewModels
                 this.SelectActionEndBreakCommand.ChangeCanExecute();
                 this.SelectActionSelectJobCommand.ChangeCanExecute();
                 this.SelectActionMarkAbsentCommand.ChangeCanExecute();
+                this.SelectActionBookLeaveCommand.ChangeCanExecute();
                 this.SelectActionGoOnSiteCommand.ChangeCanExecute();
                 this.SelectActionGoOffSiteCommand.ChangeCanExecute();
                 this.SelectActionViewAllOnSiteCommand.ChangeCanExecute();
