@@ -18,6 +18,10 @@ namespace TimeAndAttendance.Tests
 
             aodApp.WaitFor("== Log On ==");
             Assert.Equal(aodApp.Url, AppSettings.ApiUri);
+
+            // setup is done once: the next start opens Log On
+            aodApp.Start();
+            Assert.Contains("== Log On ==", aodApp.Read());
         }
     }
 }
