@@ -66,6 +66,14 @@ namespace TimeAndAttendance.Tests
             Assert.True(strError == null, strError);
         }
 
+        /// <summary>
+        /// Runs a command on the element after the one whose line holds strLabel.
+        /// </summary>
+        public void DoAfter(string strCommand, string strLabel, string strValue = null)
+        {
+            Say($"{strCommand} {int.Parse(Find(strLabel)) + 1} {strValue}".Trim());
+        }
+
         public void Say(string strLine)
         {
             string strError = Screen.Execute(strLine);

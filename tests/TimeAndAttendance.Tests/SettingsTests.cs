@@ -22,7 +22,7 @@ namespace TimeAndAttendance.Tests
             aodApp.Do("tap", "[menu] Settings");
             aodApp.WaitFor("== Settings ==");
             aodApp.Do("type", "John's Phone", "Front Desk");
-            aodApp.Say("type " + (int.Parse(aodApp.Find("Settings Password:")) + 1) + " 1357");
+            aodApp.DoAfter("type", "Settings Password:", "1357");
             aodApp.Do("tap", "[button] Accept");
             aodApp.WaitFor("== Log On ==");
             Assert.Equal("Front Desk", AppSettings.DeviceName);

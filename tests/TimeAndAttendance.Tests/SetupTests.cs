@@ -17,8 +17,8 @@ namespace TimeAndAttendance.Tests
         private static void FillIn(AppOnDevice aodApp, string strUri, string strKey)
         {
             aodApp.Do("type", "John's Phone", "Kiosk1");
-            aodApp.Say("type " + (int.Parse(aodApp.Find("Server Address:")) + 1) + " " + strUri);
-            aodApp.Say("type " + (int.Parse(aodApp.Find("Access Key:")) + 1) + " " + strKey);
+            aodApp.DoAfter("type", "Server Address:", strUri);
+            aodApp.DoAfter("type", "Access Key:", strKey);
         }
 
         [Fact]

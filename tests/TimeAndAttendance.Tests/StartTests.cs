@@ -12,8 +12,8 @@ namespace TimeAndAttendance.Tests
 
             aodApp.Do("type", "John's Phone", "Kiosk1");
             aodApp.Do("type", "[entry \"\"]", "secret");
-            aodApp.Screen.Execute("type " + (int.Parse(aodApp.Find("Server Address:")) + 1) + " " + aodApp.Url);
-            aodApp.Screen.Execute("type " + (int.Parse(aodApp.Find("Access Key:")) + 1) + " " + aodApp.Server.Data.ApiKey);
+            aodApp.DoAfter("type", "Server Address:", aodApp.Url);
+            aodApp.DoAfter("type", "Access Key:", aodApp.Server.Data.ApiKey);
             aodApp.Do("tap", "[button] Accept");
 
             aodApp.WaitFor("== Log On ==");
