@@ -46,7 +46,15 @@ namespace StandInDevice
         public void Enqueue(Action actWork)
         {
             Interlocked.Increment(ref m_intPending);
-            m_bcQueue.Add(actWork);
+            try
+            {
+                m_bcQueue.Add(actWork);
+            }
+            catch (InvalidOperationException)
+            {
+                // once the device is off, work still arriving for it is dropped
+                Interlocked.Decrement(ref m_intPending);
+            }
         }
 
         public T Invoke<T>(Func<T> fnWork)
