@@ -97,10 +97,9 @@ namespace TimeAndAttendance.ViewModels
 
 		protected override void OnScreenTimeout()
 		{
-			// The field is written directly, so no property change is raised for IsScanning and
-			// the bound view does not see it.
+			// Both go through their properties, so the bound scanner view stops too.
 			this.IsAnalyzing = false;
-			this.m_blnIsScanning = false;
+			this.IsScanning = false;
 			this.AsRoot<LogonView>(new LogonViewModel.Status("Screen timed out."));
 		}
 
@@ -120,7 +119,7 @@ namespace TimeAndAttendance.ViewModels
 		private void DoScan()
 		{
 			this.IsAnalyzing = false;
-			this.m_blnIsScanning = false;
+			this.IsScanning = false;
 
 			// The pop is posted to the main thread because a scan result can be delivered from a
 			// background thread.
