@@ -84,7 +84,7 @@ namespace TimeAndAttendance.Tests
         }
 
         [Fact]
-        public void TheConfigSelectsTheLogoAndTheKeyboard()
+        public async System.Threading.Tasks.Task TheConfigSelectsTheLogoAndTheKeyboard()
         {
             using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
             aodApp.Server.Data.Config.Branding = AppBrandingEnum.NorriVel;
@@ -96,7 +96,7 @@ namespace TimeAndAttendance.Tests
 
             LogonViewModel lvmLogon = aodApp.Screen.Loop.Invoke(() => (LogonViewModel)NavService.GetCurrentPage().BindingContext);
             Assert.Equal(Keyboard.Text, lvmLogon.KeyboardMode);
-            using Stream sLogo = ((StreamImageSource)lvmLogon.CompanyLogo).Stream(default).Result;
+            using Stream sLogo = await ((StreamImageSource)lvmLogon.CompanyLogo).Stream(default);
             using Stream sArt = typeof(App).Assembly.GetManifestResourceStream("TimeAndAttendance.CompanyLogos.GartatiaWindowsMobile.png");
             Assert.Equal(new BinaryReader(sArt).ReadBytes(1000), new BinaryReader(sLogo).ReadBytes(1000));
         }
