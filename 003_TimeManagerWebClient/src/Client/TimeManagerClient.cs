@@ -25,9 +25,12 @@ namespace TimeManagerWebClient
 
         public string ApiKey { get; set; }
 
-        public async Task<bool> TestAsync()
+        /// <summary>
+        /// Whether the server is up and ready; the server answers it without checking the key.
+        /// </summary>
+        public Task<bool> TestAsync()
         {
-            return await SendAsync<bool>(HttpMethod.Get, "api/test", null);
+            return SendAsync<bool>(HttpMethod.Get, "api/test", null);
         }
 
         public Task<ApiConfig> ConfigGetAsync()
