@@ -11,16 +11,25 @@ namespace TimeAndAttendance.Tests
     /// </summary>
     public class JobTests
     {
+        /// <summary>
+        /// Logs the employee on and opens Jobs, waiting for strWaitFor.
+        /// </summary>
+        private static AppOnDevice OpenJobs(string strCode, string strWaitFor = "J100", Action<AppOnDevice> actBefore = null)
+        {
+            AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
+            actBefore?.Invoke(aodApp);
+            aodApp.LogOn(strCode);
+            aodApp.Do("tap", "[button] Jobs");
+            aodApp.WaitFor(strWaitFor);
+            return aodApp;
+        }
+
         private static ApiJobDetails[] Running(AppOnDevice aodApp, string strCode) => aodApp.Employee(strCode).RunningJobs.ToArray();
 
         [Fact]
         public void APickedJobStartsWithSelect()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1001");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J200 | Office refurbishment");
+            using AppOnDevice aodApp = OpenJobs("1001", "J200 | Office refurbishment");
             Assert.Contains("[button] Select (disabled)", aodApp.Read());
             aodApp.Do("tap", "J100");
             aodApp.Do("tap", "J200");
@@ -36,11 +45,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void MultiJobSelectsSeveralAndRecentShowsThem()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1002");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J200");
+            using AppOnDevice aodApp = OpenJobs("1002", "J200");
             aodApp.Do("tap", "J100");
             aodApp.Do("tap", "J300");
             aodApp.Do("tap", "[button] Select");
@@ -82,13 +87,7 @@ namespace TimeAndAttendance.Tests
         [InlineData("Replace Existing", new[] { 2 })]
         public void RunningJobsAreAddedToOrReplaced(string strButton, int[] aintJobs)
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-            aodApp.Employee("1001").OnShift = true;
-            aodApp.Employee("1001").RunningJobs.Add(new ApiJobDetails { JobID = 1 });
-
-            aodApp.LogOn("1001");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J200");
+            using AppOnDevice aodApp = OpenJobs("1001", "J200", a => { a.Employee("1001").OnShift = true; a.Employee("1001").RunningJobs.Add(new ApiJobDetails { JobID = 1 }); });
             aodApp.Do("tap", "J200");
             aodApp.Do("tap", "[button] Select");
             aodApp.WaitFor("replace your current jobs");
@@ -105,11 +104,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void JobsThatStartAShiftAskForTheDepartment()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1004");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J100");
+            using AppOnDevice aodApp = OpenJobs("1004");
             aodApp.Do("tap", "J100");
             aodApp.Do("tap", "[button] Select");
             aodApp.WaitFor("Select a department below");
@@ -122,12 +117,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void JobsSoonAfterTheLastShiftAreRefused()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-            aodApp.Employee("1001").LastShiftEndUtc = DateTime.UtcNow;
-
-            aodApp.LogOn("1001");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J100");
+            using AppOnDevice aodApp = OpenJobs("1001", "J100", a => { a.Employee("1001").LastShiftEndUtc = DateTime.UtcNow; });
             aodApp.Do("tap", "J100");
             aodApp.Do("tap", "[button] Select");
 
@@ -138,11 +128,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void CostCodeModeStartsTheJobsWithThePickedCostCode()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1006");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J100");
+            using AppOnDevice aodApp = OpenJobs("1006");
             aodApp.Do("tap", "J100");
             aodApp.Do("tap", "[button] Next");
             aodApp.WaitFor("Materials");
@@ -159,11 +145,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void AScannedCostCodeBarcodeStartsTheJobsWithIt()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1006");
-            aodApp.Do("tap", "[button] Jobs");
-            aodApp.WaitFor("J100");
+            using AppOnDevice aodApp = OpenJobs("1006");
             aodApp.Do("tap", "J100");
             aodApp.Do("tap", "[button] Next");
             aodApp.WaitFor("Materials");
@@ -181,12 +163,8 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void PhaseModeJobTypesFollowTheLogOnAndStopJobsStopsAll()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-            aodApp.Employee("1003").JobTypes.Remove(JobTypeEnum.Travel);
-
-            aodApp.LogOn("1003");
-            aodApp.Do("tap", "[button] Jobs");
-            string strScreen = aodApp.WaitFor("[button] Workshop Job");
+            using AppOnDevice aodApp = OpenJobs("1003", "[button] Workshop Job", a => { a.Employee("1003").JobTypes.Remove(JobTypeEnum.Travel); });
+            string strScreen = aodApp.Read();
             Assert.Contains("[button] Travel Job (disabled)", strScreen);
             Assert.Contains("[button] Site Job\n", strScreen);
             aodApp.Do("tap", "[button] Stop Jobs");
