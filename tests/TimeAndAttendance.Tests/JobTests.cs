@@ -176,10 +176,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void APhaseJobFromTheListNeedsAFourDigitPhase()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1003");
-            aodApp.Do("tap", "[button] Jobs");
+            using AppOnDevice aodApp = OpenJobs("1003", "[button] Workshop Job");
             aodApp.Do("tap", "[button] Workshop Job");
             aodApp.WaitFor("J300");
             aodApp.Do("tap", "J300");
@@ -200,10 +197,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void AScannedPhaseJobTakesAScannedPhase()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1003");
-            aodApp.Do("tap", "[button] Jobs");
+            using AppOnDevice aodApp = OpenJobs("1003", "[button] Workshop Job");
             aodApp.Do("tap", "[button] Site Job");
             aodApp.WaitFor("J300");
             aodApp.Do("tap", "[button] Scan");
@@ -222,10 +216,7 @@ namespace TimeAndAttendance.Tests
         [Fact]
         public void AJobWithoutPhasesStartsAtOnce()
         {
-            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-
-            aodApp.LogOn("1003");
-            aodApp.Do("tap", "[button] Jobs");
+            using AppOnDevice aodApp = OpenJobs("1003", "[button] Workshop Job");
             aodApp.Do("tap", "[button] Travel Job");
             aodApp.WaitFor("J100");
             aodApp.Do("tap", "J100");

@@ -35,11 +35,8 @@ namespace TimeAndAttendance.Helpers
         // brings the view in line with the source, moving items rather than rebuilding the list
         public void ReapplyFilter()
         {
-            List<T> lstWanted = m_ocSource.Where(m_fnFilter).ToList();
-            // List.Sort is not stable, so equal items keep their source order by index
-            List<int> lstOrder = Enumerable.Range(0, lstWanted.Count).ToList();
-            lstOrder.Sort((int l, int r) => { int intResult = m_cmpComparison(lstWanted[l], lstWanted[r]); return intResult != 0 ? intResult : l.CompareTo(r); });
-            lstWanted = lstOrder.Select(i => lstWanted[i]).ToList();
+            // OrderBy is stable, so equal items keep their source order
+            List<T> lstWanted = m_ocSource.Where(m_fnFilter).OrderBy(t => t, Comparer<T>.Create(m_cmpComparison)).ToList();
 
             for (int i = 0; i < lstWanted.Count; i++)
             {
