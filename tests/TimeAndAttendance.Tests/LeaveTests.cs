@@ -59,7 +59,7 @@ namespace TimeAndAttendance.Tests
             aodApp.Say("back");
             aodApp.WaitFor("== Book Leave ==");
             AddDocument(aodApp, "Choose Other Document", strPhoto + ".pdf");
-            aodApp.WaitFor("ticket.jpg.pdf | PDF");
+            aodApp.WaitFor("ticket.jpg.pdf | Other");
 
             aodApp.Do("tap", "ticket.jpg.pdf");
             aodApp.WaitFor("ALERT Remove Document");

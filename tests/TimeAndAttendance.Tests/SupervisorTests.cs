@@ -87,12 +87,15 @@ namespace TimeAndAttendance.Tests
 
             string strScreen = aodApp.WaitFor("Tap a message to open it");
             Assert.DoesNotContain("Toolbox talk", strScreen);
+            aodApp.Do("tap", "[button] Close");
+            aodApp.Do("tap", "[tap] \U0001F514 1");
+            aodApp.WaitFor("Tap a message to open it");
             aodApp.Do("menu", "hi-vis vest", "Delete");
             Assert.DoesNotContain("hi-vis vest", aodApp.Read());
             Assert.Empty(aodApp.Server.Data.Announcements);
 
             aodApp.Do("tap", "[button] Close");
-            aodApp.WaitFor("Select the action");
+            aodApp.WaitFor("[tap] \U0001F514 0");
         }
     }
 }

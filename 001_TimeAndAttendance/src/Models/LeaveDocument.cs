@@ -28,29 +28,10 @@ namespace TimeAndAttendance.Models
         }
 
         /// <summary>
-        /// The type follows the file's extension: .pdf, .txt, an image format, else Other.
+        /// No type is given, so the type is the enum's default, Other.
         /// </summary>
-        public LeaveDocument(string strName, byte[] abytBytes) : this(strName, TypeOf(strName), abytBytes)
+        public LeaveDocument(string strName, byte[] abytBytes) : this(strName, DocumentTypeEnum.Other, abytBytes)
         {
-        }
-
-        private static DocumentTypeEnum TypeOf(string strName)
-        {
-            switch (Path.GetExtension(strName ?? string.Empty).ToLowerInvariant())
-            {
-                case ".pdf":
-                    return DocumentTypeEnum.PDF;
-                case ".txt":
-                    return DocumentTypeEnum.Text;
-                case ".jpg":
-                case ".jpeg":
-                case ".png":
-                case ".gif":
-                case ".bmp":
-                    return DocumentTypeEnum.Image;
-                default:
-                    return DocumentTypeEnum.Other;
-            }
         }
     }
 }

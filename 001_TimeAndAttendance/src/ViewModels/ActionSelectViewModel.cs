@@ -138,11 +138,20 @@ namespace TimeAndAttendance.ViewModels
             {
                 this.LogOnResponse = alorLogOnReponse;
                 this.Employee = alorLogOnReponse.Employee;
-                // The count is read once here and is not updated when announcements change later.
                 this.NotificationCount = this.LogOnResponse.Announcements.Count;
             }
 
             base.Init(initData);
+        }
+
+        public override void OnAppearing()
+        {
+            // Deleted announcements leave the response's list, so the count is taken again each
+            // time the page shows.
+            if (this.LogOnResponse != null)
+                this.NotificationCount = this.LogOnResponse.Announcements.Count;
+
+            base.OnAppearing();
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ using TimeAndAttendance.Views;
 namespace TimeAndAttendance.ViewModels
 {
     /// <summary>
-    /// Edits the device name, settings password and server connection; nothing is saved until
-    /// Accept.
+    /// Edits the device name, settings password and server connection, saved only on Accept. The
+    /// employee filter is saved by its own page's Accept, and Cancel here keeps it.
     /// </summary>
     public class SettingsViewModel : BaseViewModel
     {
