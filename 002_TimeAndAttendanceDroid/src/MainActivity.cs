@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
 using Xamarin.Forms;
 
@@ -15,7 +16,11 @@ namespace TimeAndAttendance.Droid
         {
             base.OnCreate(savedInstanceState);
 
+            // device name, location, camera and pickers
+            Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             Forms.Init(this, savedInstanceState);
+            // the barcode scanner view
+            ZXing.Net.Mobile.Forms.Android.Platform.Init();
             NfcScanner.Init(this);
             // the shared app's tag page reads tags through this
             DependencyService.Register<INfcScanner, NfcScanner>();
@@ -33,6 +38,19 @@ namespace TimeAndAttendance.Droid
         {
             base.OnNewIntent(intent);
             NfcScanner.OnNewIntent(intent);
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+            Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+        }
+
+        // Android tells of every touch or key press here: each counts as use of the screen.
+        public override void OnUserInteraction()
+        {
+            base.OnUserInteraction();
+            Helpers.ScreenTimeoutManager.OnUserInteraction();
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Android OS members that 002 calls (the activity and its intents, pending
-// intents, the NFC adapter and tags, the build version, bundles). The stand-in device plays the
-// part of Android's activity manager through the Perform* methods.
+// intents, permissions, the NFC adapter and tags, the build version, bundles). The stand-in
+// device plays the part of Android's activity manager through the Perform* methods.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +62,15 @@ namespace Android.Content
     }
 }
 
+namespace Android.Content.PM
+{
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0
+    }
+}
+
 namespace Android.App
 {
     [AttributeUsage(AttributeTargets.Class)]
@@ -85,6 +94,20 @@ namespace Android.App
         }
 
         protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        /// <summary>
+        /// The device grants every permission without asking, so it never calls this.
+        /// </summary>
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+        }
+
+        /// <summary>
+        /// The device calls this before each touch or key press it hands to the app.
+        /// </summary>
+        public virtual void OnUserInteraction()
         {
         }
 

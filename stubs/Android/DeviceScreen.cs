@@ -28,6 +28,7 @@ namespace StandInDevice
 
         private readonly List<AlertArguments> m_lstAlerts = new List<AlertArguments>();
         private readonly List<Element> m_lstElements = new List<Element>();
+        private Activity m_aActivity;
         private Application m_aApplication;
         private Page m_pShown;
         private string m_strFileTitle;
@@ -38,6 +39,7 @@ namespace StandInDevice
             Current = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (Page pPage, AlertArguments aaAlert) => m_lstAlerts.Add(aaAlert));
             Xamarin.Essentials.DevicePicker.AskForFile = AskForFile;
+            Xamarin.Essentials.Geolocation.LastKnownLocation = null;
             Loop.QueueEmptied += ShowCurrentPage;
         }
 
@@ -49,9 +51,9 @@ namespace StandInDevice
         {
             Loop.Invoke(() =>
             {
-                Activity aActivity = (Activity)Activator.CreateInstance(tActivity);
-                aActivity.PerformCreate(new Intent("android.intent.action.MAIN"), null);
-                aActivity.PerformResume();
+                m_aActivity = (Activity)Activator.CreateInstance(tActivity);
+                m_aActivity.PerformCreate(new Intent("android.intent.action.MAIN"), null);
+                m_aActivity.PerformResume();
                 return true;
             });
             Loop.WaitIdle(TimeSpan.FromSeconds(10));
@@ -330,6 +332,12 @@ namespace StandInDevice
         {
             string strRest = astrWords.Length > 1 ? string.Join(" ", astrWords.Skip(1)) : string.Empty;
 
+            // the rest stand for touches and key presses, which Android tells the activity of first
+            if (!new[] { "nfc", "scan", "gps" }.Contains(astrWords[0]))
+            {
+                m_aActivity.OnUserInteraction();
+            }
+
             switch (astrWords[0])
             {
                 case "ok":
@@ -354,6 +362,14 @@ namespace StandInDevice
                         return "The camera is not on.";
                     }
                     zsvCamera.RaiseScanResult(new ZXing.Result(strRest, null, null, ZXing.BarcodeFormat.QR_CODE));
+                    return null;
+                case "gps":
+                    double[] adblFix = strRest.Split(' ').Select(w => double.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    if (adblFix.Length != 2)
+                    {
+                        return "gps takes a latitude and a longitude.";
+                    }
+                    Xamarin.Essentials.Geolocation.LastKnownLocation = new Xamarin.Essentials.Location { Latitude = adblFix[0], Longitude = adblFix[1] };
                     return null;
             }
 

@@ -1,7 +1,8 @@
 // Stand-in for the device's side of Xamarin.Essentials (the served package is only a reference
 // assembly off-device, where every call throws): only the members the app calls. The stand-in
-// device has no GPS fix and no camera: the pickers ask the device's screen for a file instead,
-// through DevicePicker.AskForFile, which the device sets.
+// device's location is the one its screen sets (Geolocation.LastKnownLocation), and it has no
+// camera: the pickers ask the device's screen for a file instead, through
+// DevicePicker.AskForFile, which the device sets.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -28,9 +29,11 @@ namespace Xamarin.Essentials
     public static class Geolocation
     {
         /// <summary>
-        /// The device has never had a location fix, so there is no last known location.
+        /// The device's last location fix, which the device sets; null until it has one.
         /// </summary>
-        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult<Location>(null);
+        public static Location LastKnownLocation { get; set; }
+
+        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(LastKnownLocation);
     }
 
     public class FileResult

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace TimeAndAttendance.Tests
@@ -29,12 +30,19 @@ namespace TimeAndAttendance.Tests
         public void StartShiftStartsItAndReturnsToLogOn()
         {
             using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
+            TextWriter twConsole = Console.Out;
+            StringWriter swLog = new StringWriter();
+            Console.SetOut(swLog);
 
+            aodApp.Say("gps 51.5 -0.12");
             aodApp.LogOn("1001");
             aodApp.Do("tap", "[button] Start Shift");
 
             aodApp.WaitFor("Start shift successful.");
+            Console.SetOut(twConsole);
             Assert.True(aodApp.Employee("1001").OnShift);
+            Assert.Contains("Alice Adams started a shift in department", swLog.ToString());
+            Assert.Contains(" at 51.5,-0.12", swLog.ToString());
         }
 
         [Fact]

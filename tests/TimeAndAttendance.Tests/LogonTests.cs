@@ -75,9 +75,17 @@ namespace TimeAndAttendance.Tests
         public void LeavingTheDeviceAloneReturnsToLogOn()
         {
             using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
-            aodApp.Employee("1001").ScreenTimeoutMs = 1500;
+            aodApp.Employee("1002").ScreenTimeoutMs = 2500;
 
-            aodApp.LogOn("1001");
+            aodApp.LogOn("1002");
+            aodApp.Do("tap", "[button] Book Leave");
+            // typing on one page counts as use, for longer than the timeout
+            for (int i = 0; i < 4; i++)
+            {
+                aodApp.Say("wait 1");
+                aodApp.Do("type", "[editor", "Family visit");
+            }
+            Assert.Contains("== Book Leave ==", aodApp.Read());
 
             aodApp.WaitFor("Screen timed out.");
             Assert.Contains("== Log On ==", aodApp.Read());

@@ -8,7 +8,8 @@ namespace TimeAndAttendance.Helpers
 {
     /// <summary>
     /// Keeps the screen on, and tells the current page's view model when the screen has been left
-    /// alone longer than Expiry. Each page shown, and each new Expiry, counts as use.
+    /// alone longer than Expiry. Each page shown, each new Expiry, and each touch or key press that
+    /// the platform tells of counts as use.
     /// </summary>
     public static class ScreenTimeoutManager
     {
@@ -23,6 +24,12 @@ namespace TimeAndAttendance.Helpers
 
         // off while the camera or a picker has the foreground
         public static bool Enabled { get; set; } = true;
+
+        // the platform's word of a touch or key press
+        public static void OnUserInteraction()
+        {
+            ms_dtLastUse = DateTime.UtcNow;
+        }
 
         public static void Init()
         {
