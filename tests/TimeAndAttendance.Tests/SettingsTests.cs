@@ -40,7 +40,8 @@ namespace TimeAndAttendance.Tests
             aodApp.WaitFor("Enter the settings password below.");
             aodApp.Do("type", "[entry \"password\"]", "0000");
             aodApp.Do("tap", "[button] Enter");
-            Assert.Contains("Enter the settings password below.", aodApp.Read());
+            // the page shakes, then the entry is enabled again and empty
+            aodApp.WaitFor("[entry \"password\"] \n");
 
             aodApp.Do("type", "[entry \"password\"]", "1357");
             aodApp.Do("tap", "[button] Enter");
