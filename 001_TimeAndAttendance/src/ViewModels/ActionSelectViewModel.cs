@@ -138,7 +138,6 @@ namespace TimeAndAttendance.ViewModels
             {
                 this.LogOnResponse = alorLogOnReponse;
                 this.Employee = alorLogOnReponse.Employee;
-                this.NotificationCount = this.LogOnResponse.Announcements.Count;
             }
 
             base.Init(initData);
@@ -146,8 +145,8 @@ namespace TimeAndAttendance.ViewModels
 
         public override void OnAppearing()
         {
-            // Deleted announcements leave the response's list, so the count is taken again each
-            // time the page shows.
+            // Init runs before the page first shows, and deleted announcements leave the
+            // response's list, so the count is taken from it each time the page shows.
             if (this.LogOnResponse != null)
                 this.NotificationCount = this.LogOnResponse.Announcements.Count;
 
