@@ -95,12 +95,11 @@ namespace TimeAndAttendance
                 }
                 return ms_astrmployeeFilter;
             }
-            // Assigning null caches null, so the next read goes back to the store and parses the
-            // serialized "null" as text, returning a one-element array.
+            // Assigning null clears the filter: it is kept as an empty array.
             set
             {
                 // Save the employee filter to speed subsequent accesses:
-                ms_astrmployeeFilter = value;
+                ms_astrmployeeFilter = value ?? new string[0];
                 // Save the employee filter as a JSON-serialized string:
                 Settings.AddOrUpdateValue("EmployeeFilter", JsonConvert.SerializeObject(ms_astrmployeeFilter));
             }

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using TimeAndAttendance.Controls;
+using TimeAndAttendance.Helpers;
 using TimeManagerWebClient.Enums;
 using TimeManagerWebClient.Models;
+using Xamarin.Forms;
 using Xunit;
 
 namespace TimeAndAttendance.Tests
@@ -59,6 +63,33 @@ namespace TimeAndAttendance.Tests
             string strScreen = aodApp.WaitFor("[switch] on");
             Assert.DoesNotContain("J200", strScreen);
             Assert.Contains("J300", strScreen);
+        }
+
+        [Fact]
+        public void TheJobListMarksTheSelectedJobsAndKeepsOneWhenMultiSelectGoesOff()
+        {
+            using AppOnDevice aodApp = new AppOnDevice().SetUp().Start();
+            aodApp.Screen.Loop.Invoke(() =>
+            {
+                ApiJob ajFirst = new ApiJob { ID = 1, Code = "J100" }, ajSecond = new ApiJob { ID = 2, Code = "J200" };
+                // with no selection list bound, a tap and a cleared source change nothing
+                JobSelector jsUnbound = new JobSelector { JobsSource = new ObservableCollection<ApiJob> { ajFirst } };
+                jsUnbound.FindByName<ListView>("lvJobs").NotifyRowTapped(0);
+                jsUnbound.JobsSource.Clear();
+
+                // jobs selected before the list is given are marked, and a tap takes one off
+                ObservableCollection<ApiJob> ocSelected = new ObservableCollection<ApiJob> { ajFirst, ajSecond };
+                JobSelector jsJobs = new JobSelector { SelectedJobs = ocSelected, MultiSelect = true, JobsSource = new ObservableCollection<ApiJob> { ajFirst, ajSecond } };
+                ListView lvJobs = jsJobs.FindByName<ListView>("lvJobs");
+                Assert.All(lvJobs.ItemsSource.Cast<SelectableJob>(), sjJob => Assert.True(sjJob.Selected));
+                lvJobs.NotifyRowTapped(1);
+                Assert.Equal(new[] { ajFirst }, ocSelected);
+
+                ocSelected.Add(ajSecond);
+                jsJobs.MultiSelect = false;
+                Assert.Equal(new[] { ajFirst }, ocSelected);
+                return true;
+            });
         }
 
         [Fact]

@@ -43,6 +43,9 @@ namespace TimeAndAttendance.Tests
         {
             using AppOnDevice aodApp = new AppOnDevice().SetUp();
             AppSettings.EmployeeSelectMethod = EmployeeSelectMethodEnum.EmployeeList;
+            // a cleared filter shows everyone
+            AppSettings.EmployeeFilter = null;
+            aodApp.Start().WaitFor("Ben Brown");
             AppSettings.EmployeeFilter = new[] { "1003", "1001" };
             aodApp.Start();
 

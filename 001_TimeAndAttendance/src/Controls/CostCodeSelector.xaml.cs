@@ -194,7 +194,8 @@ namespace TimeAndAttendance.Controls
                 // gets two cards.
                 if (scjMatch == null)
                 {
-                    scjMatch = new SelectableCostCode(accCostCode);
+                    // The selected cost code, put back by a move, keeps its highlight.
+                    scjMatch = new SelectableCostCode(accCostCode) { Selected = accCostCode == SelectedCostCode };
 
                     if (intStartIndex >= 0)
                     {
@@ -233,12 +234,8 @@ namespace TimeAndAttendance.Controls
             {
                 var controlValue = newValue as ObservableCollection<ApiCostCode>;
 
-                // A null source never reaches CostCodesSourceChanged, so the existing proxies and
-                // subscription stay as they are.
-                if (controlValue != null)
-                {
-                    view.CostCodesSourceChanged(controlValue);
-                }
+                // A null source detaches the previous one and empties the list.
+                view.CostCodesSourceChanged(controlValue);
             }
         }
 

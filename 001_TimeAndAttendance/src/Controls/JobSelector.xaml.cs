@@ -19,8 +19,7 @@ namespace TimeAndAttendance.Controls
       //Observable collection to store data
       ObservableCollection<ApiJob> m_ocItemsSource = null;
       /// <summary>
-      /// Only a non-null ObservableCollection reaches JobsSourceChanged. Setting the property to
-      /// null leaves the previous source attached.
+      /// Setting the property to null detaches the previous source and empties the list.
       /// </summary>
       public static BindableProperty JobsSourceProperty = BindableProperty.Create("JobsSource", typeof(ObservableCollection<ApiJob>), typeof(JobSelector), null, propertyChanged: OnJobsSourcePropertyChanged);
       ObservableCollection<SelectableJob> m_ocProxyItems = new ObservableCollection<SelectableJob>();
@@ -71,9 +70,9 @@ namespace TimeAndAttendance.Controls
 
       private static void OnJobsSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
       {
-         if(bindable is JobSelector jsControl && newValue is ObservableCollection<ApiJob> ocValue)
+         if(bindable is JobSelector jsControl)
          {
-            jsControl.JobsSourceChanged(ocValue);
+            jsControl.JobsSourceChanged(newValue as ObservableCollection<ApiJob>);
          }
       }
 
@@ -100,7 +99,7 @@ namespace TimeAndAttendance.Controls
       /// </summary>
       private void lvJobs_ItemTapped(object sender, ItemTappedEventArgs e)
       {
-         if(e.Item is SelectableJob item)
+         if(e.Item is SelectableJob item && m_ocSelectedItems != null)
          {
             if(MultiSelect)
             {
@@ -153,7 +152,7 @@ namespace TimeAndAttendance.Controls
                break;
             case NotifyCollectionChangedAction.Reset:
                // Reset gives no old items, so all selections are dropped along with every proxy.
-               m_ocSelectedItems.Clear();
+               m_ocSelectedItems?.Clear();
                m_ocProxyItems.Clear();
                break;
          }
@@ -382,9 +381,8 @@ namespace TimeAndAttendance.Controls
             //create proxies for each
             foreach(ApiJob job in ocValue)
             {
-               // New proxies start unselected. Entries already in SelectedJobs are not applied
-               // here. They get their marks only from later selection changes.
-               m_ocProxyItems.Add(new SelectableJob(job));
+               // A job already in SelectedJobs, matched by ID, starts marked.
+               m_ocProxyItems.Add(new SelectableJob(job) { Selected = m_ocSelectedItems?.Any(s => s.ID == job.ID) ?? false });
             }
 
             //save the given value as our items source
@@ -426,13 +424,13 @@ namespace TimeAndAttendance.Controls
       }
 
       /// <summary>
-      /// When MultiSelect becomes true and more than one job is selected, only the job at index 0
+      /// When MultiSelect becomes false and more than one job is selected, only the job at index 0
       /// is kept. Each RemoveAt(1) raises a Remove that unmarks that job's row.
       /// </summary>
       private void MultiSelectChanged(bool blnNewValue)
       {
-         //if multi select was enabled but there are more than 1 selections
-         if(blnNewValue && m_ocSelectedItems != null && m_ocSelectedItems.Count > 1)
+         //if multi select was disabled but there are more than 1 selections
+         if(!blnNewValue && m_ocSelectedItems != null && m_ocSelectedItems.Count > 1)
          {
             //remove all selecitons but the first
             while(m_ocSelectedItems.Count > 1)

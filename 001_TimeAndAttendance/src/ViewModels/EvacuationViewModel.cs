@@ -475,6 +475,7 @@ namespace TimeAndAttendance.ViewModels
     private async void DispatchUpdates()
     {
       Dictionary<long, ApiEvacStateSetContact> loChangesToDispatchById;
+      List<ApiEvacStateSetContact>             loDispatching;
 
       // Block until we can write to the incoming changes list
       lock (_incomingChanges)
@@ -510,6 +511,12 @@ namespace TimeAndAttendance.ViewModels
 
           // Empty out the incoming changes
           _incomingChanges.Clear();
+
+          // A copy is sent, so a dispatch started by another tap while this request runs queues
+          // its changes without touching the ones on their way
+          loDispatching = _changesToDispatch
+            .Select(c => new ApiEvacStateSetContact { ContactID = c.ContactID, Evacuated = c.Evacuated })
+            .ToList();
         }
       }
 
@@ -517,19 +524,20 @@ namespace TimeAndAttendance.ViewModels
       {
         ApiEvacState loEvacState;
 
-        // Read and cleared outside the locks, so a dispatch started by another tap can see the
-        // same list while this request is running.
-        if (_changesToDispatch.Count > 0)
+        if (loDispatching.Count > 0)
         {
-          loEvacState = await ServerInterface.Api.EvacuationSetContactStatesAsync(Employee?.ID, _changesToDispatch);
+          loEvacState = await ServerInterface.Api.EvacuationSetContactStatesAsync(Employee?.ID, loDispatching);
         }
         else
         {
           loEvacState = await ServerInterface.Api.EvacuationGetStateAsync();
         }
 
-        // After processing currently queued changes, clear the list
-        _changesToDispatch.Clear();
+        // After the server accepts them, clear only the changes sent; one queued since stays pending
+        lock (_changesToDispatch)
+        {
+          _changesToDispatch.RemoveAll(c => loDispatching.Any(d => d.ContactID == c.ContactID && d.Evacuated == c.Evacuated));
+        }
 
         UpdateEvacuationDisplayState(loEvacState);
       }

@@ -165,6 +165,10 @@ namespace TimeAndAttendance.ViewModels
           // repeats the barcode lookup with the phase added.
           await PushPageAsync<SelectJobsCaldevanPhaseView>(new SelectJobsCaldevanPhaseViewModel.InitData(Employee,strBarcode,JobType));
         }
+        else if (jrcbrResponse.JobDetails == null)
+        {
+          await DisplayAlertAsync("Error", "Job was not found for this barcode.", "OK");
+        }
         else
         {
           await PerformSelectJobs(new SelectJobsRequest(Employee,new List<ApiJobDetails>(){jrcbrResponse.JobDetails}));
