@@ -71,12 +71,12 @@ namespace TimeAndAttendance
         /// Cached after the first read so later reads skip parsing; it is only refreshed by the
         /// setter, so a value written to the store by other means is not seen until restart.
         /// </summary>
-        private static string[] ms_astrmployeeFilter = null;
+        private static string[] ms_astrEmployeeFilter = null;
         public static string[] EmployeeFilter
         {
             get
             {
-                if (ms_astrmployeeFilter == null)
+                if (ms_astrEmployeeFilter == null)
                 {
                     string strTmp = Settings.GetValueOrDefault("EmployeeFilter", string.Empty);
                     // The setter always writes JSON, so a value starting with "[" is JSON;
@@ -85,23 +85,23 @@ namespace TimeAndAttendance
                     if (strTmp.StartsWith("["))
                     {
                         // The employee filter is in JSON form:
-                        ms_astrmployeeFilter = JsonConvert.DeserializeObject<string[]>(strTmp);
+                        ms_astrEmployeeFilter = JsonConvert.DeserializeObject<string[]>(strTmp);
                     }
                     else
                     {
                         // Otherwise, the employee filter is split on the null character:
-                        ms_astrmployeeFilter = strTmp.Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
+                        ms_astrEmployeeFilter = strTmp.Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
                     }
                 }
-                return ms_astrmployeeFilter;
+                return ms_astrEmployeeFilter;
             }
             // Assigning null clears the filter: it is kept as an empty array.
             set
             {
                 // Save the employee filter to speed subsequent accesses:
-                ms_astrmployeeFilter = value ?? new string[0];
+                ms_astrEmployeeFilter = value ?? new string[0];
                 // Save the employee filter as a JSON-serialized string:
-                Settings.AddOrUpdateValue("EmployeeFilter", JsonConvert.SerializeObject(ms_astrmployeeFilter));
+                Settings.AddOrUpdateValue("EmployeeFilter", JsonConvert.SerializeObject(ms_astrEmployeeFilter));
             }
         }
 

@@ -28,7 +28,7 @@ namespace TimeAndAttendance.Tests
         public AppOnDevice()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("settings").FullName);
-            typeof(AppSettings).GetField("ms_astrmployeeFilter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(AppSettings).GetField("ms_astrEmployeeFilter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             Server = StandInServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
             Server.App.StartAsync().Wait();

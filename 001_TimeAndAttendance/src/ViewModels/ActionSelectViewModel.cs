@@ -134,10 +134,10 @@ namespace TimeAndAttendance.ViewModels
         {
             // Any other init data leaves the response, employee and count unset, so the commands
             // keep their no-response defaults.
-            if (initData is ActionLogOnResponse alorLogOnReponse)
+            if (initData is ActionLogOnResponse alorLogOnResponse)
             {
-                this.LogOnResponse = alorLogOnReponse;
-                this.Employee = alorLogOnReponse.Employee;
+                this.LogOnResponse = alorLogOnResponse;
+                this.Employee = alorLogOnResponse.Employee;
             }
 
             base.Init(initData);

@@ -135,24 +135,24 @@ namespace TimeAndAttendance.ViewModels
                 ScreenTimeoutManager.Enabled = false;
                 this.SetLoadingRunning("Picking document...");
 
-                FileResult frPhoto = await FilePicker.PickAsync();
+                FileResult frDocument = await FilePicker.PickAsync();
 
-                if (frPhoto != null)
+                if (frDocument != null)
                 {
-                    byte[] arrPhoto = null;
+                    byte[] arrDocument = null;
 
                     using (MemoryStream msStream = new MemoryStream())
                     {
-                        using (Stream sPhoto = await frPhoto.OpenReadAsync())
+                        using (Stream sDocument = await frDocument.OpenReadAsync())
                         {
-                            await sPhoto.CopyToAsync(msStream);
+                            await sDocument.CopyToAsync(msStream);
                         }
 
-                        arrPhoto = msStream.ToArray();
+                        arrDocument = msStream.ToArray();
                     }
 
                     // No document type is passed here, so LeaveDocument's own default applies.
-                    await this.PopPageAsync(new ResponseData(new LeaveDocument(frPhoto.FileName, arrPhoto)));
+                    await this.PopPageAsync(new ResponseData(new LeaveDocument(frDocument.FileName, arrDocument)));
                 }
             }
             catch (FeatureNotSupportedException ex)

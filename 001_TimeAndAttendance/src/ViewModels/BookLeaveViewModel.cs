@@ -318,15 +318,15 @@ namespace TimeAndAttendance.ViewModels
             }
         }
 
-        private async void DoDeleteDocument(LeaveDocument bldDocument)
+        private async void DoDeleteDocument(LeaveDocument ldDocument)
         {
             // The confirmation is shown only for items still in the list. This guards against a
             // stale or duplicate tap.
-            if (this.m_ocDocuments.Contains(bldDocument))
+            if (this.m_ocDocuments.Contains(ldDocument))
             {
                 if (await this.DisplayAlertAsync("Remove Document", "Are you sure you want to remove this document?", "Yes", "No"))
                 {
-                    this.m_ocDocuments.Remove(bldDocument);
+                    this.m_ocDocuments.Remove(ldDocument);
                 }
             }
         }

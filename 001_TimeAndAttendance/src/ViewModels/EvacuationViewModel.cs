@@ -661,23 +661,23 @@ namespace TimeAndAttendance.ViewModels
     /// </summary>
     private void UpdateTotals()
     {
-      int lnInLine  = 0;
-      int lnInCache = 0;
+      int lnEvacuated = 0;
+      int lnRemaining = 0;
 
       foreach (ContactState state in _employeeStates)
       {
         if (state.Evacuated)
         {
-          ++lnInLine;
+          ++lnEvacuated;
         }
         else
         {
-          ++lnInCache;
+          ++lnRemaining;
         }
       }
 
-      TotalEvacuated        = lnInLine;
-      TotalRemaining        = lnInCache;
+      TotalEvacuated        = lnEvacuated;
+      TotalRemaining        = lnRemaining;
     }
   }
 }

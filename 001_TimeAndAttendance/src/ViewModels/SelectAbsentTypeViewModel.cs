@@ -107,13 +107,13 @@ namespace TimeAndAttendance.ViewModels
 
                 ObservableCollection<ApiAbsentType> ocAbsentTypes = new ObservableCollection<ApiAbsentType>();
 
-                foreach (ApiAbsentType aga in lstAbsentTypes)
+                foreach (ApiAbsentType aatAbsentType in lstAbsentTypes)
                 {
                     // Only reasons flagged as selectable are offered; the others are dropped from
                     // the list.
-                    if (aga.Selectable)
+                    if (aatAbsentType.Selectable)
                     {
-                        ocAbsentTypes.Add(aga);
+                        ocAbsentTypes.Add(aatAbsentType);
                     }
                 }
 

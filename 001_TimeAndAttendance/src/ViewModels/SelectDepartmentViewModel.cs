@@ -83,9 +83,9 @@ namespace TimeAndAttendance.ViewModels
     // populates the list of selectable departments for this screen.
     private async Task PopulateDepartments()
     {
-      List<ApiDepartment> lstlstDepartments = await ServerInterface.Api.DepartmentsGetAllAsync();
+      List<ApiDepartment> lstDepartments = await ServerInterface.Api.DepartmentsGetAllAsync();
       ObservableCollection<ApiDepartment> ocDepartments = new ObservableCollection<ApiDepartment>();
-      foreach (ApiDepartment ad in lstlstDepartments)
+      foreach (ApiDepartment ad in lstDepartments)
       {
         // Departments not marked Selectable are dropped, so an empty list leaves nothing to
         // select.
