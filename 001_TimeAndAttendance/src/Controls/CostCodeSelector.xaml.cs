@@ -31,16 +31,16 @@ namespace TimeAndAttendance.Controls
         {
             SelectableCostCode selectableCostCode = e.SelectedItem as SelectableCostCode;
             // Setting SelectedCostCode pushes the value out through the OneWayToSource binding. A
-            // non-null value also re-runs SelectedJobChanged.
+            // non-null value also re-runs SelectedCostCodeChanged.
             if (selectableCostCode == null) SelectedCostCode = null;
             else SelectedCostCode = selectableCostCode.Item;
 
             // This keeps a single highlighted card. When the tapped item is null, every card is
             // cleared.
-            foreach (SelectableCostCode scj in m_ocProxyItems)
+            foreach (SelectableCostCode sccProxy in m_ocProxyItems)
             {
-                if (scj == selectableCostCode) scj.Selected = true;
-                else scj.Selected = false;
+                if (sccProxy == selectableCostCode) sccProxy.Selected = true;
+                else sccProxy.Selected = false;
             }
         }
 
@@ -134,21 +134,21 @@ namespace TimeAndAttendance.Controls
 
                 foreach (ApiCostCode accCostCode in lstCostCodes)
                 {
-                    foreach (SelectableCostCode scjJobAccount in m_ocProxyItems)
+                    foreach (SelectableCostCode sccProxy in m_ocProxyItems)
                     {
-                        if (scjJobAccount.Item == (accCostCode) &&
-                            !lstRemove.Contains(scjJobAccount))
+                        if (sccProxy.Item == (accCostCode) &&
+                            !lstRemove.Contains(sccProxy))
                         {
-                            lstRemove.Add(scjJobAccount);
+                            lstRemove.Add(sccProxy);
                         }
                     }
                 }
 
                 // Matches are gathered first and removed afterwards, because removing from
                 // m_ocProxyItems while enumerating it throws.
-                foreach (SelectableCostCode scjJobAccount in lstRemove)
+                foreach (SelectableCostCode sccProxy in lstRemove)
                 {
-                    m_ocProxyItems.Remove(scjJobAccount);
+                    m_ocProxyItems.Remove(sccProxy);
                 }
             }
 
@@ -176,37 +176,37 @@ namespace TimeAndAttendance.Controls
         /// <param name="intStartIndex">The index of costcodes being added</param>
         private void AddCostCodes(IList lstCostCodes, int intStartIndex)
         {
-            SelectableCostCode scjMatch;
+            SelectableCostCode sccMatch;
 
             foreach (ApiCostCode accCostCode in lstCostCodes)
             {
-                scjMatch = null;
-                foreach (SelectableCostCode scjAccountant in m_ocProxyItems)
+                sccMatch = null;
+                foreach (SelectableCostCode sccProxy in m_ocProxyItems)
                 {
-                    if (scjAccountant.Item == (accCostCode))
+                    if (sccProxy.Item == (accCostCode))
                     {
-                        scjMatch = scjAccountant;
+                        sccMatch = sccProxy;
                         break;
                     }
                 }
 
                 // A cost code that already has a proxy is not added again, so one cost code never
                 // gets two cards.
-                if (scjMatch == null)
+                if (sccMatch == null)
                 {
                     // The selected cost code, put back by a move, keeps its highlight.
-                    scjMatch = new SelectableCostCode(accCostCode) { Selected = accCostCode == SelectedCostCode };
+                    sccMatch = new SelectableCostCode(accCostCode) { Selected = accCostCode == SelectedCostCode };
 
                     if (intStartIndex >= 0)
                     {
-                        m_ocProxyItems.Insert(intStartIndex, scjMatch);
+                        m_ocProxyItems.Insert(intStartIndex, sccMatch);
                         // Each inserted proxy pushes the next one one place further on. For
                         // example, three items starting at 2 land at 2, 3 and 4 in source order.
                         intStartIndex++;
                     }
                     else
                     {
-                        m_ocProxyItems.Add(scjMatch);
+                        m_ocProxyItems.Add(sccMatch);
                     }
                 }
             }
@@ -214,7 +214,7 @@ namespace TimeAndAttendance.Controls
 
         #endregion
 
-        #region Jobs Changed
+        #region Cost Codes Changed
 
         /// <summary>
         /// This holds the source collection whose CollectionChanged event is currently hooked. It
@@ -304,7 +304,7 @@ namespace TimeAndAttendance.Controls
                 // the Selected flags unchanged.
                 if (controlValue != null)
                 {
-                    view.SelectedJobChanged(controlValue);
+                    view.SelectedCostCodeChanged(controlValue);
                 }
             }
         }
@@ -315,13 +315,13 @@ namespace TimeAndAttendance.Controls
             set { SetValue(SelectedCostCodeProperty, value); }
         }
 
-        private void SelectedJobChanged(ApiCostCode accValue)
+        private void SelectedCostCodeChanged(ApiCostCode accValue)
         {
-            foreach (SelectableCostCode scjAccount in m_ocProxyItems)
+            foreach (SelectableCostCode sccProxy in m_ocProxyItems)
             {
                 // Exactly the proxy whose Item matches is highlighted, and all others are cleared.
-                if (scjAccount.Item == (accValue)) scjAccount.Selected = true;
-                else scjAccount.Selected = false;
+                if (sccProxy.Item == (accValue)) sccProxy.Selected = true;
+                else sccProxy.Selected = false;
             }
         }
 

@@ -242,7 +242,7 @@ namespace TimeAndAttendance.Controls
       /// lstRemove collects the matches first so that m_ocProxyItems is not changed while it is
       /// being enumerated.
       /// </summary>
-      private void RemoveJobs(IList lstEmployees, int intStartIndex, bool blnRemoveSelections)
+      private void RemoveJobs(IList lstJobs, int intStartIndex, bool blnRemoveSelections)
       {
          List<SelectableJob> lstRemove;
 
@@ -250,7 +250,7 @@ namespace TimeAndAttendance.Controls
 
          if(intStartIndex >= 0)
          {
-            for(int i = 0; i < lstEmployees.Count; i++)
+            for(int i = 0; i < lstJobs.Count; i++)
             {
                //since items are gauranteed to be in the same order, simply remove the item at the insert index the number of items removed
                m_ocProxyItems.RemoveAt(intStartIndex);
@@ -258,8 +258,8 @@ namespace TimeAndAttendance.Controls
          }
          else
          {
-            //search for the employee proxies for the items being removed
-            foreach(ApiJob job in lstEmployees)
+            //search for the job proxies for the items being removed
+            foreach(ApiJob job in lstJobs)
             {
                foreach(SelectableJob selectable in m_ocProxyItems)
                {
@@ -280,7 +280,7 @@ namespace TimeAndAttendance.Controls
          if(blnRemoveSelections && m_ocSelectedItems != null)
          {
             //remove selections for items removed
-            foreach(ApiJob job in lstEmployees)
+            foreach(ApiJob job in lstJobs)
             {
                // Selections are removed by the ApiJob's own Equals, not by ID, unlike the proxy
                // lookups.
