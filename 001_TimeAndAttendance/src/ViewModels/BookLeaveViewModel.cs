@@ -355,7 +355,7 @@ namespace TimeAndAttendance.ViewModels
                     alNew.LeaveDocuments.Add(ldDocument.ToApiLeaveDocument());
                 }
 
-                alNew = await ServerInterface.Api.EmployeesLeaveRequest(alNew);
+                await ServerInterface.Api.EmployeesLeaveRequest(alNew);
 
                 // A successful submit resets navigation to the logon page rather than popping
                 // back. The server's returned ApiLeave is not used.

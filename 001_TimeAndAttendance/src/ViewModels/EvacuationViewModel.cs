@@ -313,7 +313,7 @@ namespace TimeAndAttendance.ViewModels
       ContactState y
     )
     {
-      // Ordinal culture compare by name; a null FullName on the left side throws.
+      // Compare by name; a null FullName on the left side throws.
       return x.FullName.CompareTo(y.FullName);
     }
 

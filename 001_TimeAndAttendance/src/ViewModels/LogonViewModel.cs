@@ -163,7 +163,7 @@ namespace TimeAndAttendance.ViewModels
                     (
                         (ApiEmployee l, ApiEmployee r) =>
                         {
-                            // Ordinal CompareTo on FullName; a null FullName on the left-hand side
+                            // CompareTo on FullName; a null FullName on the left-hand side
                             // would throw and end up in the alert below.
                             return l.FullName.CompareTo(r.FullName);
                         }

@@ -115,8 +115,8 @@ namespace TimeAndAttendance.ViewModels
 
     private async void DoScanBarcode()
     {
-      // The extra true argument is a scanner setting that the job scan on the previous screen does
-      // not pass.
+      // The extra true is user data, handed back unchanged with the result; nothing here reads it,
+      // and the job scan on the previous screen passes none.
       await PushPageAsync<BarcodeScannerView>(new BarcodeScannerViewModel.BarcodeSettings(string.Empty,"Scan phase barcode now.",true));
     }
 
