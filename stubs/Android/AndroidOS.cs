@@ -1,5 +1,5 @@
-// Stand-in for the Android OS members that 002 calls (the activity and its intents, pending
-// intents, permissions, the NFC adapter and tags, the build version, bundles). The stand-in
+// Stand-in for the Android OS members that the Android head calls (the activity and its intents,
+// pending intents, permissions, the NFC adapter and tags, the build version, bundles). The stand-in
 // device plays the part of Android's activity manager through the Perform* methods.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Stand-in for the Xamarin.Forms Android platform members that 002 calls: Forms.Init, which puts
-// the device's platform services in place as a platform does, and
+// Stand-in for the Xamarin.Forms Android platform members that the Android head calls: Forms.Init,
+// which puts the device's platform services in place as a platform does, and
 // FormsAppCompatActivity.LoadApplication, which hands the app to the device's screen.
 using System;
 using System.Collections.Generic;

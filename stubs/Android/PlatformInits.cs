@@ -1,5 +1,5 @@
 // Stand-in for the Android platform set-up calls of Xamarin.Essentials and ZXing.Net.Mobile.Forms
-// that 002's MainActivity makes. On the stand-in device the Essentials members and the scanner view
+// that the Android head's MainActivity makes. On the stand-in device the Essentials members and the scanner view
 // need no activity and no permission requests, so these only let the start run.
 using Android.App;
 using Android.Content.PM;
