@@ -1,5 +1,5 @@
 // Stand-in for the Time Manager server: serves every call of TimeManagerWebClient.TimeManagerClient
-// on loopback, from the state in ServerData, by the rules of shared/DESIGN.md. Each action it
+// on loopback, from the state in ServerData, by the server's rules. Each action it
 // records is logged to the console with the device that sent it.
 using System;
 using System.Collections.Generic;
